@@ -30,7 +30,7 @@ namespace AKA
 
         protected override void Startup()
         {
-            configFile = Path.Combine(this.Path, "Aliases.xml");
+            configFile = System.IO.Path.Combine(this.Path, "Aliases.xml");
             xml = new XmlSerializer(typeof(Aliases));
             if (File.Exists(configFile))
             {
@@ -65,7 +65,7 @@ namespace AKA
         {
             try
             {
-                TextWriter tw = new StreamWriter(Path.Combine(this.Path, "Aliases.xml"));
+                TextWriter tw = new StreamWriter(System.IO.Path.Combine(this.Path, "Aliases.xml"));
                 xml.Serialize(tw, aliases);
                 tw.Close();
             }
