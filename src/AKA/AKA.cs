@@ -11,6 +11,7 @@ namespace AKA
 {
     [FriendlyName("AKA")]
     [View("AKA.View.xml")]
+    [WireUpControlEvents]
     public class AKA : PluginBase
     {
 

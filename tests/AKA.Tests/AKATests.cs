@@ -78,6 +78,22 @@ namespace AKA.Tests
         }
 
         [Fact]
+        public void ClickOnTheXRemovesThatAlias()
+        {
+            Start();
+            core.Type("/aka bob Robert");
+            core.Type("/aka tom Thomas");
+            List.Click(0, 1);
+            Assert.Equal(2, List.RowCount);
+            List.Click(0, 0);
+            Assert.Equal(1, List.RowCount);
+            Assert.Equal("tom", List[0][1][0]);
+            core.Type("/t bob, hi");
+            core.Type("/t tom, hi");
+            Assert.Equal(new string[] { "/t bob, hi", "/tell Thomas,hi" }, core.Actions.ChatParser);
+        }
+
+        [Fact]
         public void LogoutSavesAliasesForTheNextStart()
         {
             Start();
