@@ -251,9 +251,8 @@ namespace AKA
                 set
                 {
                     if (value == null) return;
-                    Alias[] akaAliases = (Alias[])value;
                     aliases.Clear();
-                    foreach (Alias aka in akaAliases)
+                    foreach (Alias aka in value)
                     {
                         aliases.Add(aka);
                     }
