@@ -156,18 +156,18 @@ namespace AKA
 
                 string alias = e.Text.Remove(e.Text.IndexOf(",")).Remove(0, e.Text.IndexOf(" ")).Trim();
                 string message = e.Text.Remove(0, e.Text.IndexOf(",")+1).Trim();
-                int onceTwice = 0;
+                int tellsSent = 0;
             
                 foreach (Alias a in aliases.List)
                 {
                     if (a.alias.Equals(alias))
                     {
-                        onceTwice++;
+                        tellsSent++;
                         Host.Actions.InvokeChatParser("/tell " + a.real + "," + message);
                         
                     }
                 }
-                if (onceTwice > 0)
+                if (tellsSent > 0)
                 {
                     e.Eat = true;
                 }
